@@ -1,0 +1,12 @@
+using SQLite.Net;
+
+namespace OnTheGo.Services
+{
+    /// <summary>
+    /// Supplies the platform SQLite connection.
+    /// </summary>
+    public interface IDatabase
+    {
+        SQLiteConnection GetConnection();
+    }
+}
