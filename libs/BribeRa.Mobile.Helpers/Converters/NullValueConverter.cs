@@ -1,0 +1,22 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace BribeRa.Mobile.Helpers.Converters
+{
+    /// <summary>
+    /// true when the value is null, e.g. to show a placeholder while nothing is selected.
+    /// </summary>
+    public class NullValueConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value == null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
