@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using OnTheGo.Helpers;
 using OnTheGo.Models;
 using OnTheGo.Services;
-using SQLite.Net;
+using SQLite;
 using BribeRa.Mobile.Analytics.Helper;
 using BribeRa.Mobile.WebServices.Models;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Com.BribeRa.Mobile.WebServices;
 using Newtonsoft.Json;
 using Plugin.Settings.Abstractions;
 using System.Collections.Generic;

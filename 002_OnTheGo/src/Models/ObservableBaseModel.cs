@@ -2,7 +2,7 @@ namespace OnTheGo.Models
 {
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using SQLite.Net.Attributes;
+    using SQLite;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
     using BribeRa.Mobile.WebServices.Models;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Newtonsoft.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 using BribeRa.Mobile.Helpers.Models;
 
 namespace OnTheGo.Models

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Com.BribeRa.OnTheGo.Theme;
 using Newtonsoft.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 using Xamarin.Forms;
 
 namespace OnTheGo.Models

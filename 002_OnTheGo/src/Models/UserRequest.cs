@@ -1,7 +1,6 @@
-using Com.BribeRa.Mobile.WebServices;
 using Newtonsoft.Json.Linq;
 using System.Runtime.CompilerServices;
-using SQLite.Net.Attributes;
+using SQLite;
 using Newtonsoft.Json;
 using BribeRa.Mobile.WebServices.Models;
 using BribeRa.Mobile.WebServices.Json;

@@ -1,11 +1,12 @@
 using Com.BribeRa.Mobile.Core.Date;
 using Newtonsoft.Json;
 using OnTheGo.Resources;
-using SQLite.Net.Attributes;
+using SQLite;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using BribeRa.Mobile.WebServices.Json;
+using DateTimeConverter = BribeRa.Mobile.WebServices.Json.DateTimeConverter;
 using BribeRa.Mobile.WebServices.Models;
 
 namespace OnTheGo.Models

@@ -1,7 +1,7 @@
 using Com.BribeRa.Mobile.Core.Date;
 using Newtonsoft.Json;
 using OnTheGo.Resources;
-using SQLite.Net.Attributes;
+using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

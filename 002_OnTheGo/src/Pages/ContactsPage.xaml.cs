@@ -49,7 +49,7 @@ namespace OnTheGo.Pages
             }
             else
             {
-                ToolbarItems.Add(new ToolbarItem(text: AppResources.Done, icon: null, activated: () =>
+                ToolbarItems.Add(new ToolbarItem(name: AppResources.Done, icon: null, activated: () =>
                 {
                     OnDoneClicked();
                 }, order: ToolbarItemOrder.Primary, priority: 0));

@@ -228,7 +228,7 @@ namespace OnTheGo.Pages
 		/// </summary>
 		/// <param name="sender">The view causing the event.</param>
 		/// <param name="e">Args associated with the event.</param>
-		private void SelectAllGroups(object sender, TappedEventArgs e)
+		private void SelectAllGroups(object sender, EventArgs e)
 		{
 			this.CheckboxSelectAll.Toggle();
 		}
@@ -237,7 +237,7 @@ namespace OnTheGo.Pages
 		/// Tell the view model to select all groups.
 		/// </summary>
 		/// <param name="args">Args associated with the event from the check box.</param>
-		private void SelectAllChanged(EventArgs args)
+		private void SelectAllChanged(BribeRa.Mobile.Views.CheckBox args)
 		{
 			this._ViewModel.SelectAllGroups(this.CheckboxSelectAll.IsSelected);
 		}
@@ -270,7 +270,7 @@ namespace OnTheGo.Pages
 			this.GroupsListView.SelectedItem = null;
 		}
 
-		public void FilterContacts(object sender)
+		public void FilterContacts(object sender, EventArgs e)
 		{
 			if(sender is SearchBar)
 			{

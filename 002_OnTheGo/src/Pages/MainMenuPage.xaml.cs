@@ -88,7 +88,7 @@ namespace OnTheGo.Pages
 		private async void Logout()
 		{
 			AnalyticsHelper.JustLog("LogoutButtonClicked");
-			bool result = await DisplayAlert("", Resources.AppResources.LogoutMessage, Resources.AppResources.Ok, Resources.AppResources.Cancel);
+			bool result = await DisplayAlert("", OnTheGo.Resources.AppResources.LogoutMessage, OnTheGo.Resources.AppResources.Ok, OnTheGo.Resources.AppResources.Cancel);
 			if (result)
 			{
 				AnalyticsHelper.JustLog("LogoutDialogConfirmed");

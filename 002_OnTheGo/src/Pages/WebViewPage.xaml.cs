@@ -1,4 +1,3 @@
-using BribeRa.Mobile.Theme;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

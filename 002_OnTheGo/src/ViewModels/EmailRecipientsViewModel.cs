@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using OnTheGo.Models;
-using OnTheGo.WebServices;
 using BribeRa.Mobile.Analytics.Helper;
 using BribeRa.Mobile.WebServices.Models;
 
@@ -93,7 +92,7 @@ namespace OnTheGo.ViewModels
         {
             // The cache is used only while its hash for "RecipientGroup" is current; a null result
             // from the database falls back to the web service below.
-            bool useDatabase = Database.CheckDatabaseHash(action: "RecipientGroup");
+            bool useDatabase = Database.CheckDatabaseHash(table: "RecipientGroup");
 
             ListResponse<RecipientsGroupJson> response = null;
 

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using OnTheGo.Helpers;
 using OnTheGo.Models;
 using OnTheGo.Services;
-using OnTheGo.WebServices;
 using BribeRa.Mobile.Analytics.Helper;
 using BribeRa.Mobile.WebServices.Models;
 using Xamarin.Forms;
