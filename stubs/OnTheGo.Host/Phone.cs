@@ -56,6 +56,7 @@ namespace OnTheGo.Host
                     {
                         try { action(); }
                         catch (Exception e) { Console.Error.WriteLine("Unhandled on main thread: " + e); }
+                        Touch();
                     }
                 }) { IsBackground = true, Name = "Main" };
                 mainThread.Start();
@@ -106,6 +107,25 @@ namespace OnTheGo.Host
             return true;
         }
 
+        /// <summary>
+        /// Waits until the app has been quiet for a while: nothing queued on the main thread and
+        /// no request under way.
+        /// </summary>
+        public static void WaitIdle(int quietMs = 700)
+        {
+            Touch();
+            while (queue.Count > 0 || DeviceServices.ApiHandler.InFlight > 0 ||
+                DateTime.UtcNow.Ticks - Interlocked.Read(ref lastActivity) < TimeSpan.FromMilliseconds(quietMs).Ticks)
+            {
+                Thread.Sleep(25);
+            }
+        }
+
+        static long lastActivity;
+
+        /// <summary>Notes that the app did something (ran on the main thread, got an answer).</summary>
+        public static void Touch() => Interlocked.Exchange(ref lastActivity, DateTime.UtcNow.Ticks);
+
         static void Show(Dialog dialog, Action<string> answer)
         {
             dialog.answer = answer;
@@ -135,8 +155,7 @@ namespace OnTheGo.Host
                 app.PropertyChanging += (s, e) => { if (e.PropertyName == "MainPage" && app.MainPage != null) Disappear(app.MainPage); };
                 app.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage" && app.MainPage != null) Appear(app.MainPage); };
                 app.DescendantAdded += (s, e) => Track(e.Element);
-                // Application.SendStart is internal: the platforms reach it through InternalsVisibleTo.
-                typeof(Application).GetMethod("SendStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(app, null);
+                app.SendStart();
                 if (app.MainPage != null) Appear(app.MainPage);
             });
         }
