@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using BribeRa.Mobile.Helpers.Behaviors;
+using BribeRa.Mobile.Helpers.Converters;
+using BribeRa.Mobile.Views;
+using BribeRa.Mobile.WebServices.Models;
+using Newtonsoft.Json;
+using OnTheGo.Host;
+using OnTheGo.Models;
+using OnTheGo.Resources;
+using OnTheGo.ViewModels;
+using Xamarin.Forms;
+using Xunit;
+
+namespace OnTheGo.Tests
+{
+    public class RequestTests
+    {
+        [Fact]
+        public void ListsAndErrorsComeBackAsResponses()
+        {
+            using var phone = new TestPhone().SignIn();
+            var model = Phone.Run(() => new OnTheGoWebServiceViewModel());
+
+            var templates = Phone.Run(() => model.GetList<Template>(model.GetOpportunityTemplateListUrl())).Result;
+            var refused = Phone.Run(() => model.Post<UserVideo>(model.GetEditUserVideoUrl(4711),
+                new[] { new KeyValuePair<string, string>("name", "Renamed") })).Result;
+
+            Assert.False(templates.IsError);
+            Assert.NotEmpty(templates.Items);
+            Assert.All(templates.Items, t => Assert.Equal(1025, t.CategoryId));
+            Assert.True(refused.IsError);
+            Assert.Equal((404, "Video 4711 was not found."), (refused.Code, refused.Message));
+        }
+
+        [Fact]
+        public void NoAnswerIsAConnectionErrorAndATimeout()
+        {
+            using var phone = new TestPhone().SignIn();
+            var model = Phone.Run(() => new OnTheGoWebServiceViewModel());
+            Environment.SetEnvironmentVariable("ONTHEGO_API_URL", "http://127.0.0.1:9");
+
+            var contacts = Phone.Run(() => model.GetList<RecipientsGroupJson>(model.GetContactsUrl())).Result;
+
+            Assert.True(contacts.IsError && contacts.Timeout);
+            Assert.Equal(AppResources.ConnectionErrorMessage, contacts.Message);
+        }
+    }
+
+    public class JsonShapeTests
+    {
+        [Fact]
+        public void ServiceDatesAreReadAsUtc()
+        {
+            var video = JsonConvert.DeserializeObject<UserVideo>("{\"id\":5001,\"name\":\"Intro\",\"created_at\":\"2024-03-05 14:30:00\"}");
+
+            Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 0, DateTimeKind.Utc), video.Created);
+            Assert.Equal(DateTimeKind.Utc, video.Created.Kind);
+            Assert.Contains("\"created_at\":\"2024-03-05 14:30:00\"", JsonConvert.SerializeObject(video));
+        }
+
+        [Fact]
+        public void MemberTypeAndAccountAreRead()
+        {
+            var token = JsonConvert.DeserializeObject<AuthToken>(
+                "{\"token\":\"t\",\"user\":{\"id\":1,\"account_number\":\"1001\",\"type\":\"affiliate\",\"account\":{\"id\":201,\"name\":\"Team\"}}}");
+
+            Assert.True(token.User.IsAffiliate());
+            Assert.False(token.User.IsCustomer());
+            Assert.Equal(("1001", "Team"), (token.User.AccountNumber, token.User.Account.Name));
+        }
+    }
+
+    public class ViewRulesTests
+    {
+        [Fact]
+        public void EmailEntryIsValidatedAndCut()
+        {
+            Phone.Init();
+            Phone.Run(() =>
+            {
+                var entry = new Entry();
+                var validator = new EmailValidatorBehavior();
+                entry.Behaviors.Add(new MaxLengthBehavior(20));
+                entry.Behaviors.Add(validator);
+
+                entry.Text = "ann@example";
+                Assert.False(validator.IsValid);
+                entry.Text = "ann@example.com";
+                Assert.True(validator.IsValid);
+                entry.Text = "a-very-long-address@example.com";
+                Assert.Equal(20, entry.Text.Length);
+            });
+        }
+
+        [Fact]
+        public void EntryDialogRefusesEmptyTextUnlessAllowed()
+        {
+            Phone.Init();
+            Phone.Run(() =>
+            {
+                var clicks = 0;
+                var dialog = new EntryDialog { MaxLength = 5 };
+                dialog.PositiveClick += (s, e) => clicks++;
+                dialog.ShowDialog();
+
+                dialog.CurrentText = "  ";
+                dialog.PositiveButton.SendClicked();
+                Assert.Equal(0, clicks);
+                Assert.True(dialog.IsVisible);
+
+                dialog.AllowEmptyText = true;
+                dialog.PositiveButton.SendClicked();
+                Assert.Equal(1, clicks);
+                Assert.False(dialog.IsVisible);
+
+                dialog.CurrentText = "123456789";
+                Assert.Equal("12345", dialog.CurrentText);
+            });
+        }
+
+        [Fact]
+        public void ConvertersTurnValuesIntoVisibility()
+        {
+            var culture = CultureInfo.InvariantCulture;
+            Assert.Equal(false, new NegateBooleanConverter().Convert(true, typeof(bool), null, culture));
+            Assert.Equal(true, new NonNullValueConverter().Convert(new object(), typeof(bool), null, culture));
+            Assert.Equal(false, new NullValueConverter().Convert(new object(), typeof(bool), null, culture));
+            Assert.Equal("Untitled", new ReplaceEmptyStringValueConverter("Untitled").Convert(" ", typeof(string), null, culture));
+            Assert.Equal("Intro", new ReplaceEmptyStringValueConverter("Untitled").Convert("Intro", typeof(string), null, culture));
+        }
+    }
+}
