@@ -175,6 +175,7 @@ namespace OnTheGo.Host
         {
             if (page == null) return;
             Track(page);
+            page.IsPlatformEnabled = true; // a renderer now holds it: its pending alerts show
             page.SendAppearing();
             if (page is MasterDetailPage md)
             {

@@ -136,7 +136,7 @@ namespace OnTheGo.Host
                         text.AppendLine($"  {Text(l)}");
                         break;
                     case Entry e:
-                        text.AppendLine($"  [entry{label}: {(e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : e.Text)}]{(string.IsNullOrEmpty(e.Text) ? " " + e.Placeholder : "")}");
+                        text.AppendLine($"  [entry{label}: {(e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : e.Text)}]{(string.IsNullOrEmpty(e.Text) ? " " + e.Placeholder : "")}{(e.IsEnabled ? "" : " (disabled)")}");
                         break;
                     case Editor e:
                         text.AppendLine($"  [editor{label}: {e.Text}]");
