@@ -179,6 +179,7 @@ namespace OnTheGo.Host
             // A renderer marks the page it shows as enabled, which lets the page send its dialogs.
             platformEnabled.SetValue(page, true);
             Track(page);
+            page.IsPlatformEnabled = true; // a renderer now holds it: its pending alerts show
             page.SendAppearing();
             if (page is MasterDetailPage md)
             {
