@@ -171,13 +171,9 @@ namespace OnTheGo.Host
             }
         }
 
-        static readonly PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled");
-
         static void Appear(Page page)
         {
             if (page == null) return;
-            // A renderer marks the page it shows as enabled, which lets the page send its dialogs.
-            platformEnabled.SetValue(page, true);
             Track(page);
             page.IsPlatformEnabled = true; // a renderer now holds it: its pending alerts show
             page.SendAppearing();
