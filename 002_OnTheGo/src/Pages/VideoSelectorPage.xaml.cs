@@ -16,6 +16,7 @@ namespace OnTheGo.Pages
     public partial class VideoSelectorPage : ContentPage
     {
         SelectedVideoViewModel ViewModel;
+        Action positiveAction;
 
         public VideoSelectorPage(ObservableCollection<SelectedVideo> VideosArg)
         {
@@ -56,6 +57,7 @@ namespace OnTheGo.Pages
             ToggleUiForVideoSelection();
 
             SetupDoneAction();
+            EditTitleDialog.PositiveClick += (sender, e) => positiveAction?.Invoke();
 
             AnalyticsHelper.JustLog("VideoSelectorPageLoaded");
         }
@@ -78,7 +80,7 @@ namespace OnTheGo.Pages
                         });
 
                     EditTitleDialog.NegativeText = AppResources.Cancel;
-                    EditTitleDialog.PositiveClick += (sender, e) =>
+                    positiveAction = () =>
                     {
                         ViewModel.UpdateVideoTitle(EditTitleDialog.CurrentText, video);
                     };
@@ -171,7 +173,7 @@ namespace OnTheGo.Pages
                         // An empty negative text is set here, while the title-edit path sets it to
                         // the cancel label.
                         EditTitleDialog.NegativeText = "";
-                        EditTitleDialog.PositiveClick += (sender, e) =>
+                        positiveAction = () =>
                         {
                             // The path and typed title are captured when the dialog is confirmed,
                             // so the entry is added only on the positive click and not when the
@@ -240,7 +242,7 @@ namespace OnTheGo.Pages
                         Xamarin.Forms.DependencyService.Get<IVideoService>().GenerateThumbnail(result.Path);
 
                         EditTitleDialog.NegativeText = "";
-                        EditTitleDialog.PositiveClick += (sender, e) =>
+                        positiveAction = () =>
                         {
                             ViewModel.AddVideo(result.Path, EditTitleDialog.CurrentText);
                             ToggleUiForVideoSelection();
