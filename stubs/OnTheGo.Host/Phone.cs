@@ -40,6 +40,8 @@ namespace OnTheGo.Host
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
         /// <summary>Addresses the app asked the phone to open (browser).</summary>
         public static List<Uri> OpenedUris { get; } = new List<Uri>();
+        /// <summary>Addresses the video players were started with (playing is the renderer's).</summary>
+        public static List<string> PlayedUrls { get; } = new List<string>();
 
         /// <summary>Starts the main thread and installs the platform services, once per process.</summary>
         public static void Init()
@@ -223,6 +225,9 @@ namespace OnTheGo.Host
                     Page shown = null;
                     tabs.CurrentPageChanged += (s, e) => { Disappear(shown); Appear(shown = tabs.CurrentPage); };
                     tabs.Appearing += (s, e) => shown = tabs.CurrentPage;
+                    break;
+                case Com.BribeRa.Mobile.Shared.Controls.VideoPlayer player:
+                    player.StartAction = () => PlayedUrls.Add(player.UrlSource);
                     break;
                 case ScrollView scroll:
                     ((IScrollViewController)scroll).ScrollToRequested += (s, e) =>

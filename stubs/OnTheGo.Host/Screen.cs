@@ -28,6 +28,7 @@ namespace OnTheGo.Host
             var items = new List<object>();
             Walk(page, items);
             items.AddRange(NavigationToolbar(page));
+            if (page.Parent is TabbedPage tabs) items.AddRange(tabs.Children.Where(p => p != page));
             return items;
         });
 
@@ -105,6 +106,7 @@ namespace OnTheGo.Host
             TextCell c => c.Text,
             SwitchCell c => c.Text,
             Page p => p.Title,
+            Image i => (i.Source as FileImageSource)?.File,
             _ => null
         };
 
@@ -162,6 +164,15 @@ namespace OnTheGo.Host
                     case Cell c when !(c is ViewCell):
                         text.AppendLine($"  - {Text(c)}");
                         break;
+                    case Page p when p != page:
+                        text.AppendLine($"  <{p.Title}> (tab)");
+                        break;
+                    case Image i when Tappable(i) && (name ?? Text(i)) != null || name != null && Tappable(i.Parent):
+                        text.AppendLine($"  <{name ?? Text(i)}> (image)");
+                        break;
+                    case Com.BribeRa.Mobile.Shared.Controls.VideoPlayer v:
+                        text.AppendLine($"  (video {v.UrlSource}{(Phone.PlayedUrls.Contains(v.UrlSource) ? ", playing" : "")})");
+                        break;
                     case BribeRa.Mobile.Views.CheckBox box:
                         text.AppendLine($"  [{(box.IsSelected ? "x" : " ")}]{label}");
                         break;
@@ -174,23 +185,28 @@ namespace OnTheGo.Host
             return text.ToString().TrimEnd();
         });
 
+        static bool Tappable(Element e) => e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+
         /// <summary>
         /// The visible item a user means by target: a field or style name, else its text (exact,
         /// then the start of it).
         /// </summary>
-        public static object Find(string target) => Phone.Run(() =>
+        public static object Find(string target) => Find(target, _ => true);
+
+        /// <summary>The same among the items that pass the filter (typing looks only at fields).</summary>
+        static object Find(string target, Func<object, bool> filter) => Phone.Run(() =>
         {
             var page = Page;
-            var items = Items();
+            var items = Items().Where(filter).ToList();
             return items.FirstOrDefault(i => Name(i, page) == target)
-                ?? items.FirstOrDefault(i => string.Equals(Text(i), target, StringComparison.OrdinalIgnoreCase) && !(i is Page))
-                ?? items.FirstOrDefault(i => Text(i)?.StartsWith(target, StringComparison.OrdinalIgnoreCase) == true && !(i is Page))
+                ?? items.FirstOrDefault(i => string.Equals(Text(i), target, StringComparison.OrdinalIgnoreCase) && i != page)
+                ?? items.FirstOrDefault(i => Text(i)?.StartsWith(target, StringComparison.OrdinalIgnoreCase) == true && i != page)
                 ?? throw new InvalidOperationException($"Nothing named or reading \"{target}\" is on the screen:\n{Describe()}");
         });
 
         public static void Type(string target, string text) => Phone.Run(() =>
         {
-            switch (Find(target))
+            switch (Find(target, i => i is Entry || i is Editor || i is SearchBar))
             {
                 case Entry e: e.Text = text; break;
                 case Editor e: e.Text = text; break;
@@ -219,6 +235,9 @@ namespace OnTheGo.Host
                     return;
                 case Cell c when c.Parent is ListView list:
                     TapRow(list, c);
+                    return;
+                case Page p when p.Parent is TabbedPage tabs:
+                    tabs.CurrentPage = p;
                     return;
                 case Cell c when c.Parent is TableView table:
                     ((ITableViewController)table).Model.RowSelected(c);
