@@ -38,6 +38,8 @@ namespace OnTheGo.Host
 
         /// <summary>Every dialog shown since the start, oldest first.</summary>
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
+        /// <summary>Exceptions nothing caught on the main thread (on a phone, each would end the app).</summary>
+        public static List<Exception> Unhandled { get; } = new List<Exception>();
         /// <summary>Addresses the app asked the phone to open (browser).</summary>
         public static List<Uri> OpenedUris { get; } = new List<Uri>();
 
@@ -55,7 +57,7 @@ namespace OnTheGo.Host
                     foreach (var action in queue.GetConsumingEnumerable())
                     {
                         try { action(); }
-                        catch (Exception e) { Console.Error.WriteLine("Unhandled on main thread: " + e); }
+                        catch (Exception e) { Unhandled.Add(e); Console.Error.WriteLine("Unhandled on main thread: " + e); }
                         Touch();
                     }
                 }) { IsBackground = true, Name = "Main" };
@@ -175,6 +177,8 @@ namespace OnTheGo.Host
         {
             if (page == null) return;
             Track(page);
+            // A shown page has a renderer: alerts and action sheets asked for before now are shown.
+            page.IsPlatformEnabled = true;
             page.SendAppearing();
             if (page is MasterDetailPage md)
             {
@@ -264,7 +268,7 @@ namespace OnTheGo.Host
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 throw new NotSupportedException("The phone stand-in loads no remote images: " + uri);
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore();
             public void OpenUriAction(Uri uri) => OpenedUris.Add(uri);
 
             public void StartTimer(TimeSpan interval, Func<bool> callback)
@@ -276,6 +280,19 @@ namespace OnTheGo.Host
             public void QuitApplication() { }
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
                 new SizeRequest(new Size(Math.Min(100, widthConstraint), Math.Min(40, heightConstraint)));
+        }
+
+        /// <summary>The app's isolated storage (image cache): a folder in the app's data folder.</summary>
+        class IsolatedStore : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(DeviceServices.DataFolder, "isolated", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         class TimerTicker : Ticker

@@ -162,6 +162,9 @@ namespace OnTheGo.Host
                     case Cell c when !(c is ViewCell):
                         text.AppendLine($"  - {Text(c)}");
                         break;
+                    case FFImageLoading.Forms.CachedImage icon when name != null && icon.GestureRecognizers.Count > 0:
+                        text.AppendLine($"  (icon{label})");
+                        break;
                     case BribeRa.Mobile.Views.CheckBox box:
                         text.AppendLine($"  [{(box.IsSelected ? "x" : " ")}]{label}");
                         break;
@@ -190,7 +193,10 @@ namespace OnTheGo.Host
 
         public static void Type(string target, string text) => Phone.Run(() =>
         {
-            switch (Find(target))
+            var item = Find(target);
+            // A label names the field that follows it.
+            if (item is Label) item = Items().SkipWhile(i => i != item).FirstOrDefault(i => i is Entry || i is Editor || i is SearchBar) ?? item;
+            switch (item)
             {
                 case Entry e: e.Text = text; break;
                 case Editor e: e.Text = text; break;
@@ -250,7 +256,8 @@ namespace OnTheGo.Host
                     var group = templated.GetGroup(g);
                     if (group.HeaderContent == cell) throw new InvalidOperationException("A group header has no row tap");
                     for (var i = 0; i < group.Count; i++)
-                        if (group[i] == cell) { list.NotifyRowTapped(g, i, cell); return; }
+                        // A recycling list makes a new cell on each read: the row is the one showing the same item.
+                        if (group[i] == cell || ReferenceEquals(group[i].BindingContext, cell.BindingContext)) { list.NotifyRowTapped(g, i, cell); return; }
                 }
             }
             else
