@@ -186,7 +186,7 @@ namespace OnTheGo.Pages
 			}
 
 			//make all the individual contacts in that group selected
-			foreach (var recipient in group)
+			foreach (var recipient in group ?? new RecipientsGroup())
 			{
 				// Every contact row in the group mirrors the group checkbox, so ticking a group
 				// highlights all its members.

@@ -263,7 +263,7 @@ namespace OnTheGo.ViewModels
             AdhocEmails.Clear();
             if (adhoc != null && adhoc.Length > 0)
             {
-                string[] emails = adhoc.Split(',');
+                string[] emails = adhoc.Split(',').Select(e => e.Trim()).ToArray();
                 foreach(var email in emails)
                 {
                     // The 250 ms timeout makes a slow match throw RegexMatchTimeoutException
