@@ -194,19 +194,27 @@ namespace OnTheGo.Host
         public static object Find(string target) => Find(target, _ => true);
 
         /// <summary>The same among the items that pass the filter (typing looks only at fields).</summary>
-        static object Find(string target, Func<object, bool> filter) => Phone.Run(() =>
+        static object Find(string target, Func<object, bool> filter, bool required = true) => Phone.Run(() =>
         {
             var page = Page;
             var items = Items().Where(filter).ToList();
             return items.FirstOrDefault(i => Name(i, page) == target)
                 ?? items.FirstOrDefault(i => string.Equals(Text(i), target, StringComparison.OrdinalIgnoreCase) && i != page)
                 ?? items.FirstOrDefault(i => Text(i)?.StartsWith(target, StringComparison.OrdinalIgnoreCase) == true && i != page)
-                ?? throw new InvalidOperationException($"Nothing named or reading \"{target}\" is on the screen:\n{Describe()}");
+                ?? (required ? throw new InvalidOperationException($"Nothing named or reading \"{target}\" is on the screen:\n{Describe()}") : (object)null);
         });
 
         public static void Type(string target, string text) => Phone.Run(() =>
         {
-            switch (Find(target, i => i is Entry || i is Editor || i is SearchBar))
+            bool IsField(object i) => i is Entry || i is Editor || i is SearchBar;
+            // A field is named by its own name or text, else by the label before it.
+            var item = Find(target, IsField, required: false);
+            if (item == null)
+            {
+                var label = Find(target, i => i is Label);
+                item = Items().SkipWhile(i => i != label).FirstOrDefault(IsField) ?? label;
+            }
+            switch (item)
             {
                 case Entry e: e.Text = text; break;
                 case Editor e: e.Text = text; break;
@@ -269,7 +277,8 @@ namespace OnTheGo.Host
                     var group = templated.GetGroup(g);
                     if (group.HeaderContent == cell) throw new InvalidOperationException("A group header has no row tap");
                     for (var i = 0; i < group.Count; i++)
-                        if (group[i] == cell) { list.NotifyRowTapped(g, i, cell); return; }
+                        // A recycling list makes a new cell on each read: the row is the one showing the same item.
+                        if (group[i] == cell || ReferenceEquals(group[i].BindingContext, cell.BindingContext)) { list.NotifyRowTapped(g, i, cell); return; }
                 }
             }
             else
