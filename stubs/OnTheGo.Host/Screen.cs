@@ -118,6 +118,8 @@ namespace OnTheGo.Host
                     .FirstOrDefault(f => typeof(Element).IsAssignableFrom(f.FieldType) && ReferenceEquals(f.GetValue(page), e));
                 if (field != null) return field.Name;
                 if (!string.IsNullOrEmpty(e.StyleId)) return e.StyleId;
+                // The entry of a dialog goes by the dialog's name.
+                if (e is Entry && e.Parent?.Parent is BribeRa.Mobile.Views.EntryDialog dialog) return Name(dialog, page);
             }
             return null;
         }
