@@ -19,14 +19,14 @@ namespace OnTheGo.Tests
     public class RequestTests
     {
         [Fact]
-        public void ListsAndErrorsComeBackAsResponses()
+        public async System.Threading.Tasks.Task ListsAndErrorsComeBackAsResponses()
         {
             using var phone = new TestPhone().SignIn();
             var model = Phone.Run(() => new OnTheGoWebServiceViewModel());
 
-            var templates = Phone.Run(() => model.GetList<Template>(model.GetOpportunityTemplateListUrl())).Result;
-            var refused = Phone.Run(() => model.Post<UserVideo>(model.GetEditUserVideoUrl(4711),
-                new[] { new KeyValuePair<string, string>("name", "Renamed") })).Result;
+            var templates = await Phone.Run(() => model.GetList<Template>(model.GetOpportunityTemplateListUrl()));
+            var refused = await Phone.Run(() => model.Post<UserVideo>(model.GetEditUserVideoUrl(4711),
+                new[] { new KeyValuePair<string, string>("name", "Renamed") }));
 
             Assert.False(templates.IsError);
             Assert.NotEmpty(templates.Items);
@@ -36,13 +36,13 @@ namespace OnTheGo.Tests
         }
 
         [Fact]
-        public void NoAnswerIsAConnectionErrorAndATimeout()
+        public async System.Threading.Tasks.Task NoAnswerIsAConnectionErrorAndATimeout()
         {
             using var phone = new TestPhone().SignIn();
             var model = Phone.Run(() => new OnTheGoWebServiceViewModel());
             Environment.SetEnvironmentVariable("ONTHEGO_API_URL", "http://127.0.0.1:9");
 
-            var contacts = Phone.Run(() => model.GetList<RecipientsGroupJson>(model.GetContactsUrl())).Result;
+            var contacts = await Phone.Run(() => model.GetList<RecipientsGroupJson>(model.GetContactsUrl()));
 
             Assert.True(contacts.IsError && contacts.Timeout);
             Assert.Equal(AppResources.ConnectionErrorMessage, contacts.Message);
