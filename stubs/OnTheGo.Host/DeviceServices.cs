@@ -85,11 +85,15 @@ namespace OnTheGo.Host
             public bool DoCredentialsExist() => !string.IsNullOrWhiteSpace(Username);
         }
 
-        /// <summary>The phone's address book: contacts.json beside the host.</summary>
+        /// <summary>The phone's address book: contacts.json in the data folder, else the one beside the host.</summary>
         class ContactService : IContactService
         {
-            static List<UserContact> Read() =>
-                JsonConvert.DeserializeObject<List<UserContact>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "contacts.json")));
+            static List<UserContact> Read()
+            {
+                var file = Path.Combine(DataFolder, "contacts.json");
+                if (!File.Exists(file)) file = Path.Combine(AppContext.BaseDirectory, "contacts.json");
+                return JsonConvert.DeserializeObject<List<UserContact>>(File.ReadAllText(file));
+            }
 
             public Task<IEnumerable<UserContact>> All() => Task.Run(() => (IEnumerable<UserContact>)Read());
 

@@ -294,6 +294,8 @@ namespace OnTheGo.Host
         {
             var page = Page;
             if (page.SendBackButtonPressed()) return;
+            // A tab's parent is its tabbed page: the back key pops the page the navigation page holds.
+            while (page.Parent is Page parent && !(parent is NavigationPage)) page = parent;
             if (page.Parent is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1) nav.PopAsync();
             else if (Application.Current.MainPage is MasterDetailPage md) md.IsPresented = false;
         });
