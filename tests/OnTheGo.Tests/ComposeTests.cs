@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BribeRa.Mobile.WebServices.Models;
+using Com.BribeRa.Mobile.Core.Date;
 using Newtonsoft.Json;
 using OnTheGo.Helpers;
 using OnTheGo.Host;
@@ -157,8 +158,12 @@ namespace OnTheGo.Tests
             Screen.Tap("RecipientLabel");
             Phone.Answer(AppResources.AddFromContacts);
             phone.Shown<EmailRecipientsPage>();
-            TapWhenShown("Family");
+            // Select All keeps one copy of a ticked group, so unticking it after hides it.
+            TapWhenShown("Prospects");
+            Screen.Tap("CheckboxSelectAll");
+            Screen.Tap("Prospects");
             Screen.Tap("Show Contacts");
+            Assert.DoesNotContain("Prospects", Texts());
             Screen.Tap("Family");
             Screen.Tap("Done");
             TypeAddresses("a@example.com, b@example.com");
@@ -183,6 +188,9 @@ namespace OnTheGo.Tests
         public void DraftIsSavedListedLoadedAndRemoved()
         {
             using var phone = new TestPhone().SignIn();
+            // Outside UTC a stored local time would be shifted again when shown.
+            TestPhone.SetTimeZone("America/New_York");
+            var saved = DateTime.Now;
             var model = Model(phone);
             ChooseTemplate(phone, "Recruiting", "Join Our Team");
             AddVideo(phone);
@@ -206,6 +214,8 @@ namespace OnTheGo.Tests
             Screen.Tap("LoadButton");
             phone.Shown<VideoEmailDraftPage>();
             Assert.Equal(new[] { "Draft: Spring (Default)", "Draft: Summer" }, Texts().Where(l => l.StartsWith("Draft:")));
+            var created = Texts().First(l => l.StartsWith("Created"));
+            Assert.Contains(created, new[] { saved, DateTime.Now }.Select(d => string.Format(AppResources.Created, DateUtil.FormatDateTime(d, AppResources.Culture))));
             Screen.Tap("Draft: Spring");
             phone.Shown<VideoEmailPage>();
             Assert.Equal(("Hello", "Spring", "Join Our Team", 1), Phone.Run(() => (model.Subject, model.Name, model.SelectedTemplateName, model.SelectedVideos.Count)));
@@ -260,6 +270,9 @@ namespace OnTheGo.Tests
         public void OpenedPageStartsFromTheDefaultDraftElseTheDefaultTemplate()
         {
             using var phone = new TestPhone().SignIn();
+            Screen.Tap("From Alice Example");
+            Screen.Type("Display Name", "Ann Other");
+            Screen.Back();
             Screen.Type("SubjectEntry", "From the draft");
             Screen.Type("DraftEntry", "Spring");
             Screen.Tap("CheckboxDefaultVideoEmail");
@@ -282,6 +295,13 @@ namespace OnTheGo.Tests
 
             var model = Open("DefaultDraft");
             Assert.Equal(("From the draft", "Spring"), Phone.Run(() => (model.Subject, model.Name)));
+            // After a send the page starts again from the default draft, its sender included.
+            FillForSend(phone);
+            TypeAddresses("carol@example.com");
+            Screen.Tap("SendButton");
+            TestPhone.Until(() => TestPhone.LastDialog?.Message == AppResources.VideoEmailSubmitted, "no submitted message");
+            Phone.WaitIdle();
+            Assert.Equal("From Ann Other", Text("SenderLabel"));
             // Turning the template setting on turns the draft setting off.
             model = Open("DefaultTemplate");
             Assert.Equal((null, "Be Your Own Boss"), Phone.Run(() => (model.Subject, model.SelectedTemplateName)));

@@ -39,6 +39,15 @@ namespace OnTheGo.Tests
         public static void SetCulture(string name) =>
             CultureInfo.DefaultThreadCurrentUICulture = name == null ? null : new CultureInfo(name);
 
+        static readonly string PhoneZone = Environment.GetEnvironmentVariable("TZ");
+
+        /// <summary>Sets the phone's time zone, until the phone is disposed.</summary>
+        public static void SetTimeZone(string id)
+        {
+            Environment.SetEnvironmentVariable("TZ", id);
+            TimeZoneInfo.ClearCachedData();
+        }
+
         public TestPhone Start()
         {
             App = PhoneApp.Start();
@@ -76,6 +85,7 @@ namespace OnTheGo.Tests
         {
             api.StopAsync().GetAwaiter().GetResult();
             SetCulture(null);
+            SetTimeZone(PhoneZone);
         }
     }
 }

@@ -77,23 +77,30 @@ namespace OnTheGo.Tests
             var big = Path.Combine(phone.PhoneData, "big.mp4");
             using (var file = File.Create(big)) file.SetLength(OnTheGo.Constants.Video.MaxVideoSize + 1);
 
-            Phone.Run(() => videos.Add(new SelectedVideo("Big", 0, big)));
-            WaitUntilDone(videos[0]);
             Screen.Tap("ButtonMyVideos");
             ConfirmTitle("Empty");
-            WaitUntilDone(Phone.Run(() => videos[1]));
+            WaitUntilDone(Phone.Run(() => videos[0]));
+            Phone.Run(() => videos.Add(new SelectedVideo("Big", 1, big)));
+            WaitUntilDone(videos[1]);
             Phone.WaitIdle();
 
-            Assert.True(videos[0].IsUploadError() && videos[0].VideoTooLarge);
-            Assert.True(videos[1].IsUploadError() && !videos[1].VideoTooLarge);
+            Assert.True(videos[0].IsUploadError() && !videos[0].VideoTooLarge);
+            Assert.True(videos[1].IsUploadError() && videos[1].VideoTooLarge);
             Assert.Empty(Directory.GetFiles(Path.Combine(phone.ApiData, "uploads")));
             var marks = Phone.Run(() => Screen.Items().OfType<Image>().Where(i => Screen.Text(i) == "ic_report_red_24dp").ToList());
             Assert.Equal(2, marks.Count);
             Phone.Run(() => Screen.Tap(marks[0]));
-            Assert.Equal(AppResources.VideoTooLarge, TestPhone.LastDialog.Message);
+            Assert.Equal(AppResources.UploadFailed, TestPhone.LastDialog.Message);
             Phone.Answer(AppResources.Ok);
             Phone.Run(() => Screen.Tap(marks[1]));
-            Assert.Equal(AppResources.UploadFailed, TestPhone.LastDialog.Message);
+            Assert.Equal(AppResources.VideoTooLarge, TestPhone.LastDialog.Message);
+            Phone.Answer(AppResources.Ok);
+            // The e-mail page shows the refusal made before the upload's first await, not the upload.
+            Screen.Tap("Done");
+            phone.Shown<VideoEmailPage>();
+            Assert.Contains(string.Format(AppResources.VideoCount, 2), Phone.Run(() => Screen.Items().Select(Screen.Text).ToList()));
+            Assert.Empty(Screen.Items().OfType<ActivityIndicator>());
+            Assert.NotNull(Screen.Find("UploadErrorIndicator"));
         }
 
         [Fact]

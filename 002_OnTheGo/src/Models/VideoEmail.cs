@@ -33,14 +33,14 @@ namespace OnTheGo.Models
         public TrulyObservableCollection<SelectedVideo> Videos { get; set; } = new TrulyObservableCollection<SelectedVideo>();
 
         /// <summary>
-        /// Builds a new row stamped with the current local time, so each call gives a fresh
+        /// Builds a new row stamped with the current UTC time, so each call gives a fresh
         /// creation date. Without a template the template ids become -1 and the category an empty
         /// string; VideoEmailTable.HasTemplate relies on that -1.
         /// </summary>
         public VideoEmailTable ToTableModel()
         {
             VideoEmailTable model = new VideoEmailTable();
-            model.DateCreated = DateTime.Now;
+            model.DateCreated = DateTime.UtcNow;
             model.Name = Name;
             model.Subject = Subject;
             model.Message = Message;

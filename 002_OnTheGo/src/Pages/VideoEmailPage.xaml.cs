@@ -256,13 +256,13 @@ namespace OnTheGo.Pages
                     // would never update the page.
                     Model.VideoEmail = new VideoEmail();
                     Model.ResetSenderInfo();
-                    SenderLabel.Text = AppResources.From + ' ' + Model.SenderName;
                     AddRecipiants();
                     setupVideoCollectionChange();
                     HandleCollectionChange();
                     // Defaults are applied after the reset so the new blank email starts from the
                     // default draft or template, as on first open.
                     loadDefaults();
+                    SenderLabel.Text = AppResources.From + ' ' + Model.SenderName;
 
                     await PageScroll.ScrollToAsync(PageScroll, ScrollToPosition.Start, true);
                     // On iOS a second scroll is issued without awaiting.
@@ -326,21 +326,6 @@ namespace OnTheGo.Pages
                 }
             }
 
-            if (needsUpload > 0 && pendingCount == 0)
-            {
-                foreach (SelectedVideo video in Model.SelectedVideos)
-                {
-                    if (video.NeedsUpload())
-                    {
-                        // The state is set without raising a notification, so this handler does
-                        // not run again from inside its own loop; the video is already PENDING by
-                        // the time the upload begins.
-                        video.SetVideoStateWithoutNotify(VideoState.PENDING);
-                        Model.UploadVideo(video);
-                        break;
-                    }
-                }
-            }
             // The handler can fire from background upload callbacks, so UI updates are marshalled
             // to the main thread.
             Device.BeginInvokeOnMainThread(() => {
@@ -362,6 +347,23 @@ namespace OnTheGo.Pages
                 UploadErrorIndicator.IsVisible = showErrorIndicator;
                 UploadIndicator.IsVisible = showUploadIndicator;
             });
+            // The upload starts after the screen update is queued: a video refused before its first
+            // await runs this handler again, and that newer update must land last.
+            if (needsUpload > 0 && pendingCount == 0)
+            {
+                foreach (SelectedVideo video in Model.SelectedVideos)
+                {
+                    if (video.NeedsUpload())
+                    {
+                        // The state is set without raising a notification, so this handler does
+                        // not run again from inside its own loop; the video is already PENDING by
+                        // the time the upload begins.
+                        video.SetVideoStateWithoutNotify(VideoState.PENDING);
+                        Model.UploadVideo(video);
+                        break;
+                    }
+                }
+            }
         }
 
         #region Layout

@@ -282,7 +282,7 @@ namespace OnTheGo.ViewModels
 
             if (value)
             {
-                foreach (var item in Groups)
+                foreach (var item in Groups.Where(g => !SelectedGroupFilter.Contains(g)))
                 {
                     SelectedGroupFilter.Add(item);
                 }
