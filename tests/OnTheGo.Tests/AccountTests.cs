@@ -74,9 +74,7 @@ namespace OnTheGo.Tests
         public void ImportedContactsShowInTheRecipientsListNextTime()
         {
             using var phone = new TestPhone().SignIn();
-            Screen.Tap("RecipientLabel");
-            Phone.Answer(AppResources.AddFromContacts);
-            phone.Shown<EmailRecipientsPage>();
+            phone.OpenContactChooser();
             Assert.DoesNotContain("Imported", Labels());
 
             Open("Import Contacts");
@@ -95,9 +93,7 @@ namespace OnTheGo.Tests
 
             Open("Video E-mail");
             phone.Shown<VideoEmailPage>();
-            Screen.Tap("RecipientLabel");
-            Phone.Answer(AppResources.AddFromContacts);
-            phone.Shown<EmailRecipientsPage>();
+            phone.OpenContactChooser();
             Assert.Contains("Imported", Labels());
             var imported = phone.ApiFile("data.json")["contact_groups"]["1"].Single(g => (string)g["name"] == "Imported");
             Assert.Equal(new[] { "carol.diaz@example.com", "erin.fox@example.net" }, imported["contacts"].Select(c => (string)c["email_address"]));

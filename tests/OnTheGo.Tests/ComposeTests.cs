@@ -131,9 +131,7 @@ namespace OnTheGo.Tests
             using var phone = new TestPhone().SignIn();
             var model = Model(phone);
 
-            Screen.Tap("RecipientLabel");
-            Phone.Answer(AppResources.AddFromContacts);
-            phone.Shown<EmailRecipientsPage>();
+            phone.OpenContactChooser();
             TapWhenShown("Family");
             Screen.Tap("Prospects");
             Screen.Tap("Show Contacts");
@@ -155,9 +153,7 @@ namespace OnTheGo.Tests
         {
             using var phone = new TestPhone().SignIn();
             var crashes = Phone.Run(() => Phone.Unhandled.Count);
-            Screen.Tap("RecipientLabel");
-            Phone.Answer(AppResources.AddFromContacts);
-            phone.Shown<EmailRecipientsPage>();
+            phone.OpenContactChooser();
             // Select All keeps one copy of a ticked group, so unticking it after hides it.
             TapWhenShown("Prospects");
             Screen.Tap("CheckboxSelectAll");
@@ -168,9 +164,7 @@ namespace OnTheGo.Tests
             Screen.Tap("Done");
             TypeAddresses("a@example.com, b@example.com");
 
-            Screen.Tap("RecipientLabel");
-            Phone.Answer(AppResources.AddFromContacts);
-            phone.Shown<EmailRecipientsPage>();
+            phone.OpenContactChooser();
             Screen.Tap("Done");
             phone.Shown<VideoEmailPage>();
             Screen.Tap("RecipientLabel");

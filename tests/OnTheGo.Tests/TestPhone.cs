@@ -72,6 +72,14 @@ namespace OnTheGo.Tests
             return this;
         }
 
+        /// <summary>Opens the contact chooser from the e-mail page's recipients.</summary>
+        public void OpenContactChooser()
+        {
+            Screen.Tap("RecipientLabel");
+            Phone.Answer(OnTheGo.Resources.AppResources.AddFromContacts);
+            Shown<OnTheGo.Pages.EmailRecipientsPage>();
+        }
+
         /// <summary>Waits for the condition, read on the main thread.</summary>
         public static void Until(Func<bool> condition, string what) =>
             Assert.True(Phone.WaitUntil(condition), what + "\n" + Screen.Describe());
