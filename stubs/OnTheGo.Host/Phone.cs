@@ -164,6 +164,19 @@ namespace OnTheGo.Host
             });
         }
 
+        /// <summary>
+        /// The home key, then back to the app: as Android does, the shown page disappears and the
+        /// app sleeps, then it resumes and the page appears again.
+        /// </summary>
+        public static void LeaveAndReturn() => Run(() =>
+        {
+            var app = Application.Current;
+            Disappear(app.MainPage);
+            app.SendSleep();
+            app.SendResume();
+            Appear(app.MainPage);
+        });
+
         /// <summary>The page the user sees: the current page of the containers, the detail of a master-detail page.</summary>
         public static Page CurrentPage(Page page)
         {

@@ -2,7 +2,7 @@
 // running), builds App on the platform stand-in as the Android project does, raises start and
 // appearing, and prints the screen. Then it takes a user's input, from the arguments and then
 // from standard input, one command a line:
-//   type <field> <text>   tap <item>   answer <button>   back   menu   screen   quit
+//   type <field> <text>   tap <item>   answer <button>   back   menu   home   screen   quit
 // A field or item is named by its name on the page or by the text it shows.
 using System;
 using System.IO;
@@ -45,8 +45,9 @@ static bool Run(string line)
             case "answer": Phone.Answer(line.Trim().Substring(7).Trim()); break;
             case "back": Screen.Back(); break;
             case "menu": Screen.Menu(); break;
+            case "home": Phone.LeaveAndReturn(); break;
             case "screen": break;
-            default: Console.WriteLine("commands: type <field> <text> | tap <item> | answer <button> | back | menu | screen | quit"); return true;
+            default: Console.WriteLine("commands: type <field> <text> | tap <item> | answer <button> | back | menu | home | screen | quit"); return true;
         }
     }
     catch (InvalidOperationException e)

@@ -1,7 +1,8 @@
 // Stand-in for Plugin.Permissions: the phone's permission prompt.
-// Here every permission starts Unknown; a request "shows the prompt" and the user allows it, so it
-// becomes Granted and stays so for the rest of the run (kept in memory). RequestedPermissions
-// records each permission that was requested, in order.
+// Here every permission starts Unknown; a request "shows the prompt" and the user gives Answer
+// (allows it unless a test's own call says otherwise), which stays for the rest of the run (kept in
+// memory) until Answer changes, as in the phone's settings. RequestedPermissions records each
+// permission that was requested, in order.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
@@ -16,6 +17,7 @@ namespace Plugin.Permissions.Abstractions
     public enum PermissionStatus
     {
         Unknown,
+        Denied,
         Granted
     }
 }
@@ -32,6 +34,14 @@ namespace Plugin.Permissions
         private readonly object gate = new object();
         private readonly Dictionary<Permission, PermissionStatus> statuses = new Dictionary<Permission, PermissionStatus>();
         private readonly List<Permission> requested = new List<Permission>();
+        private PermissionStatus answer = PermissionStatus.Granted;
+
+        /// <summary>What the user answers to the prompt; setting it forgets the earlier answers.</summary>
+        public PermissionStatus Answer
+        {
+            get { lock (gate) return answer; }
+            set { lock (gate) { answer = value; statuses.Clear(); } }
+        }
 
         /// <summary>Every permission passed to RequestPermissionsAsync, in the order asked.</summary>
         public IReadOnlyList<Permission> RequestedPermissions
@@ -55,8 +65,8 @@ namespace Plugin.Permissions
                 foreach (var permission in permissions)
                 {
                     requested.Add(permission);
-                    statuses[permission] = PermissionStatus.Granted;
-                    results[permission] = PermissionStatus.Granted;
+                    statuses[permission] = answer;
+                    results[permission] = answer;
                 }
                 return Task.FromResult(results);
             }

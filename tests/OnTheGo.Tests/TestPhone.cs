@@ -94,6 +94,8 @@ namespace OnTheGo.Tests
             api.StopAsync().GetAwaiter().GetResult();
             SetCulture(null);
             SetTimeZone(PhoneZone);
+            if (Plugin.Permissions.CrossPermissions.Current.Answer != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+                Plugin.Permissions.CrossPermissions.Current.Answer = Plugin.Permissions.Abstractions.PermissionStatus.Granted;
         }
     }
 }
