@@ -133,6 +133,7 @@ namespace OnTheGo.Cells
             if (item.IsLandscape())
             {
                 Placeholder.Source = "ic_thumbnail";
+                Placeholder.BackgroundColor = Color.Default;
             }
             else
             {
@@ -142,11 +143,12 @@ namespace OnTheGo.Cells
             }
 
 
-            // If there is no creation date, the label is hidden, and it is not made visible again
-            // when the cell is reused for an item that has a date.
+            // If there is no creation date, the label is hidden; a reused cell shows it again for
+            // an item that has a date.
             if (item.GetDateCreated() != null)
             {
                 DateCreated.Text = string.Format(AppResources.Created, item.GetDateCreated());
+                DateCreated.IsVisible = true;
             }
             else
             {

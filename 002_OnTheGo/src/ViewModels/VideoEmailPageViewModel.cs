@@ -134,7 +134,7 @@ namespace OnTheGo.ViewModels
                     AdhocEmails = new ObservableCollection<string>();
 
                     OnPropertyChanged("VideoEmail");
-                    OnPropertyChanged("AllowSend");
+                    ValidateForSend();
                     OnPropertyChanged("Subject");
                     OnPropertyChanged("Message");
                     OnPropertyChanged("SenderName");
@@ -228,6 +228,7 @@ namespace OnTheGo.ViewModels
                 SenderBusiness = Member.Account.Name;
                 SenderPhone = Member.Phone;
                 SenderEmail = Member.Email;
+                SenderWebsite = null;
             }
             else
             {
@@ -459,7 +460,7 @@ namespace OnTheGo.ViewModels
                 };
                 string filename = System.IO.Path.GetFileName(video.Path);
                 string contentType = getFileContentType(video.Path);
-                var fileInputStream = File.OpenRead(video.Path);
+                using var fileInputStream = File.OpenRead(video.Path);
                 // Files over 519045120 bytes are marked too large and never posted.
                 bool videoLengthValid = ((new System.IO.FileInfo(video.Path)).Length <= 519045120L);
                 AnalyticsHelper.Track("VideoUploadSize", new Dictionary<string, string>(){
@@ -530,10 +531,9 @@ namespace OnTheGo.ViewModels
 
         private string getFileContentType(string path)
         {
-            string extension = System.IO.Path.GetExtension(path);
+            string extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
             string contentType = "";
-            // The extension match is case-sensitive; any other extension gets an empty content
-            // type.
+            // Any other extension gets an empty content type.
             if (".mp4".Equals(extension) || ".mp4v".Equals(extension))
             {
                 contentType = "video/mp4";
