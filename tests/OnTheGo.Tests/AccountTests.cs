@@ -77,8 +77,13 @@ namespace OnTheGo.Tests
             phone.OpenContactChooser();
             Assert.DoesNotContain("Imported", Labels());
 
+            // Refused, the page stops loading; allowed in the phone's settings, the contacts come on return.
+            CrossPermissions.Current.Answer = PermissionStatus.Denied;
             Open("Import Contacts");
             phone.Shown<ContactsPage>();
+            TestPhone.Until(() => !Screen.Items().OfType<BribeRa.Mobile.Views.ActivityIndicatorOverlay>().Any(), "the page is still loading");
+            CrossPermissions.Current.Answer = PermissionStatus.Granted;
+            Phone.LeaveAndReturn();
             TestPhone.Until(() => Labels().Contains("Grace Hill"), "the phone's contacts are listed");
             Assert.Contains(Permission.Contacts, CrossPermissions.Current.RequestedPermissions);
             Screen.Tap("Done");

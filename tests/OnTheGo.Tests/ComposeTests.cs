@@ -76,6 +76,8 @@ namespace OnTheGo.Tests
             Assert.Contains("Network Marketing Success Templates", Texts());
             Screen.Tap("My Custom Templates");
             TestPhone.Until(() => Texts().Contains("Alice Team Photo"), "no custom templates");
+            Phone.LeaveAndReturn();
+            TestPhone.Until(() => Texts().Contains("Alice Team Photo"), "no custom templates after a return to the app");
             Screen.Back();
             TapWhenShown("Recruiting");
             TapWhenShown("Join Our Team");
@@ -219,6 +221,11 @@ namespace OnTheGo.Tests
             Screen.Tap("Delete");
             Assert.Equal(new[] { "Draft: Summer" }, Texts().Where(l => l.StartsWith("Draft:")));
             Assert.Equal("Summer", Phone.Run(() => App.GetDatabase().RetrieveVideoEmails()).Single().Name);
+            // A draft whose template is no longer stored loads without it, its videos kept.
+            Phone.Run(() => App.GetDatabase().SaveTemplates(1025, 2502, new Template[0]));
+            Screen.Tap("Draft: Summer");
+            phone.Shown<VideoEmailPage>();
+            Assert.Equal(("Summer", null, 1), Phone.Run(() => (model.Name, model.SelectedTemplate, model.SelectedVideos.Count)));
         }
 
         [Fact]

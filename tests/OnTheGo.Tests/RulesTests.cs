@@ -73,6 +73,41 @@ namespace OnTheGo.Tests
         }
     }
 
+    public class ModelRulesTests
+    {
+        [Fact]
+        public void MyTemplatesCategorySortsFirstAndChoicesCompareById()
+        {
+            var mine = new TemplateCategoryJson { CategoryId = -10000, Name = "My Templates" };
+            var greetings = new TemplateCategoryJson { CategoryId = 1002, Name = "Greetings" };
+            foreach (var list in new[] { new List<TemplateCategoryJson> { mine, greetings }, new List<TemplateCategoryJson> { greetings, mine } })
+            {
+                list.Sort();
+                Assert.Same(mine, list[0]);
+            }
+
+            var family = new ItemChoice { Id = 411, Name = "Family" };
+            Assert.True(family.Equals(new ItemChoice { Id = 411, Name = "Family again" }));
+            Assert.False(family.Equals(null));
+            Assert.False(family.Equals("Family"));
+        }
+
+        [Fact]
+        public void ClearedVideosNoLongerRaiseChanges()
+        {
+            var video = new SelectedVideo("Holiday", 0, "/holiday.mp4");
+            var videos = new TrulyObservableCollection<SelectedVideo> { video };
+            var changes = 0;
+            videos.CollectionChanged += (s, e) => changes++;
+
+            video.SetVideoState(VideoState.PENDING);
+            videos.Clear();
+            video.SetVideoState(VideoState.UPLOADED);
+
+            Assert.Equal(2, changes);
+        }
+    }
+
     public class ViewRulesTests
     {
         [Fact]

@@ -146,6 +146,8 @@ namespace OnTheGo.Tests
 
             Assert.Equal(new[] { (5001, VideoType.USER), (9003, VideoType.FUSION) }, videos.Select(v => (v.Id, v.VideoType)));
             Assert.Equal(new[] { "Hello from Alice", "Vitamins 101" }, Titles());
+            Assert.Equal(new[] { "http://cdn.example.com/thumbs/1/5001.png", "http://cdn.example.com/corporate/thumbs/9003.png" },
+                Phone.Run(() => Screen.Items().OfType<Image>().Select(i => (i.Source as UriImageSource)?.Uri?.ToString()).Where(u => u != null).ToArray()));
         }
 
         [Fact]

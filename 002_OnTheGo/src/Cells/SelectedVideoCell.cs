@@ -68,7 +68,7 @@ namespace OnTheGo.Cells
             uploadIndicator.Color = Color.Black;
             uploadIndicator.IsRunning = true;
             // Shown only while the video is in the NEW or PENDING state; OnAppearing also sets
-            // this visibility directly.
+            // this visibility, without clearing the binding.
             uploadIndicator.SetBinding(VisualElement.IsVisibleProperty, "State", BindingMode.Default, new VideoStateValueConverter(VideoState.NEW, VideoState.PENDING));
 
             //Error Indicator
@@ -137,7 +137,7 @@ namespace OnTheGo.Cells
             }
 
             //Manage Visibility of Upload Indicators
-            uploadIndicator.IsVisible = (video.NeedsUpload() || video.IsPendingUpload());
+            ((IElementController)uploadIndicator).SetValueFromRenderer(VisualElement.IsVisibleProperty, (video.NeedsUpload() || video.IsPendingUpload()));
         }
 
         protected override void OnDisappearing()

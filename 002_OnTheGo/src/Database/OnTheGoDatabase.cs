@@ -195,7 +195,10 @@ namespace OnTheGo.Database
 
                 // Removes markers for every member on the device, not only the current one, so
                 // every cached table of every account will be treated as stale.
-                connection.DeleteAll<DataHash>();
+                lock (locker)
+                {
+                    connection.DeleteAll<DataHash>();
+                }
 
                 AnalyticsHelper.JustLog("ClearDataHashCompleted");
             }
@@ -212,10 +215,11 @@ namespace OnTheGo.Database
             {
                 AnalyticsHelper.JustLog("ClearDataHash", new Dictionary<string, string>{ {"Table", tableName ?? ""}});
 
-                // The key match is a substring LIKE on the account number with no anchor at the
-                // start, so it removes every key for this table that contains the number anywhere,
-                // not only keys beginning with it.
-                connection.Execute("delete from DataHash where Key like ? and TableName = ?", "%" + Member.AccountNumber + "%", tableName);
+                // Keys start with the account number and a dash, so only this member's keys match.
+                lock (locker)
+                {
+                    connection.Execute("delete from DataHash where Key like ? and TableName = ?", Member.AccountNumber + "-%", tableName);
+                }
                 
                 AnalyticsHelper.JustLog("ClearDataHashCompleted");
             }
@@ -689,8 +693,9 @@ namespace OnTheGo.Database
                         videoEmail.Template = RetrieveTemplate(table.CategoryId, table.SubCategoryId,
                             table.TemplateId);
 
-                        //Just save template Category Name if not in db
-                        videoEmail.Template.CategoryName = table.TemplateCategory;
+                        //Just save template Category Name if not in db; a template no longer stored is left out
+                        if (videoEmail.Template != null)
+                            videoEmail.Template.CategoryName = table.TemplateCategory;
                     }
 
 

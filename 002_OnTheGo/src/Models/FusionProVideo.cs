@@ -84,7 +84,7 @@ namespace OnTheGo.Models
 
         public string GetThumbnailUrl()
         {
-            return FileName;
+            return Thumbnail;
         }
 
         public string GetUrl()

@@ -43,7 +43,7 @@ namespace OnTheGo.Models
         public override bool Equals(object obj)
         {
             ItemChoice input = obj as ItemChoice;
-            return input.Id == this.Id && input.Id == this.Id;
+            return input != null && input.Id == this.Id && input.Id == this.Id;
         }
 
         /// <summary>

@@ -70,8 +70,7 @@ namespace OnTheGo.Models
         public List<TemplateSubCategory> Items { get; set; }
 
         /// <summary>
-        /// Sorts by Name, but returns 1 whenever the argument's CategoryId is -10000, which places
-        /// this item after that category.
+        /// Sorts by Name, but the category with CategoryId -10000 comes before every other one.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -83,6 +82,8 @@ namespace OnTheGo.Models
             TemplateCategoryJson test = (TemplateCategoryJson)obj;
             if (test.CategoryId == -10000)
                 return 1;
+            if (CategoryId == -10000)
+                return -1;
 
             return Name.CompareTo(test.Name);
         }

@@ -49,6 +49,18 @@ namespace OnTheGo.Models
         }
 
         /// <summary>
+        /// Clear raises Reset without OldItems, so the items are unhooked here first.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
+        /// <summary>
         /// Turns an item's property change into a Replace for that same item at its index, so bound
         /// lists refresh the row. For example, a change on the third item raises Replace at index
         /// 2.

@@ -44,9 +44,13 @@ namespace OnTheGo.Pages
 
             BindingContext = Model;
 
-            LoadItems();
-
             AnalyticsHelper.JustLog("TemplatePageLoaded");
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            LoadItems();
         }
 
         async void LoadItems()
@@ -72,12 +76,10 @@ namespace OnTheGo.Pages
         {
             base.OnDisappearing();
 
-            // Everything loaded is dropped when the page leaves view, and Templates goes back to
-            // null, so LoadItems would fetch again rather than reuse the earlier result.
+            // The loaded list is dropped when the page leaves view, and Templates goes back to
+            // null, so LoadItems fetches again when it appears rather than reuse the earlier result.
             ListTemplates.ItemsSource = null;
-            Model = null;
             Templates = null;
-            TemplateItem = null;
         }
 
         private void OnItemTapped(object sender, ItemTappedEventArgs args)

@@ -33,10 +33,8 @@ namespace OnTheGo.ViewModels
 
         public async Task LoadContactsAsync()
         {
-            // check if permission
-            if (!await checkPermission()) return;
-
-            var result = await ContactService.All();
+            // check if permission; without it the list is empty
+            var result = await checkPermission() ? await ContactService.All() : new UserContact[0];
             Contacts.Clear();
             // Replaces the collection instead of filling it, so bindings only update through the
             // OnPropertyChanged(nameof(Contacts)) below.
