@@ -1,6 +1,6 @@
 // Example: the analytics library logs each event and hands it to App Center (here its stand-in).
 // Run: dotnet run examples/analytics.cs
-#:project ../003_BribeRa/src/BribeRa.Mobile.Analytics.csproj
+#:project ../BribeRa.Mobile.Analytics/BribeRa.Mobile.Analytics.csproj
 using BribeRa.Mobile.Analytics.Helper;
 using BribeRa.Mobile.Analytics.Provider;
 

@@ -1,7 +1,7 @@
 // Example: the theme library builds a resource dictionary of colours and styles.
 // Run: dotnet run examples/theme.cs
 #:project ../stubs/OnTheGo.Host/OnTheGo.Host.csproj
-#:project ../001_ComBribeRaMobileTheme/src/Com.BribeRa.Mobile.Theme.csproj
+#:project ../Com.BribeRa.Mobile.Theme/Com.BribeRa.Mobile.Theme.csproj
 using Com.BribeRa.Mobile.Theme;
 using Com.BribeRa.Mobile.Theme.Models;
 using Com.BribeRa.Mobile.Theme.Provider;
