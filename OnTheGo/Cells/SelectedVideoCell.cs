@@ -153,7 +153,7 @@ namespace OnTheGo.Cells
             base.OnBindingContextChanged();
 
             //Remove the Edit option if the video is locked from edit
-            if (BindingContext != null && !((SelectedVideo)BindingContext).CanEdit && this.ContextActions.Count == 2)
+            if (BindingContext != null && !((SelectedVideo)BindingContext).CanEdit && this.ContextActions.Count == MaxActionCount)
             {
                 this.ContextActions.RemoveAt(ActionEditIndex);
             }

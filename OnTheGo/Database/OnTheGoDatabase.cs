@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Newtonsoft.Json;
+using OnTheGo.Constants;
 using OnTheGo.Helpers;
 using OnTheGo.Models;
 using OnTheGo.Services;
@@ -65,9 +66,9 @@ namespace OnTheGo.Database
 
                 AnalyticsHelper.JustLog("DatabaseCreatedFirstTime");
 
-                Settings.DatabaseVersion = 2;
+                Settings.DatabaseVersion = SqlDatabase.DatabaseVersion;
             }
-            else if(previousDatabaseVersion < 2)
+            else if(previousDatabaseVersion < SqlDatabase.DatabaseVersion)
             {
                 UpgradeDatabase();
             }
@@ -77,7 +78,7 @@ namespace OnTheGo.Database
         public void UpgradeDatabase()
         {
             AnalyticsHelper.JustLog("DatabaseUpgrade", new Dictionary<string, string>
-            {{"PreviousAppVersion", Settings.DatabaseVersion.ToString()}, {"UpgradeVersion", 2.ToString()}});
+            {{"PreviousAppVersion", Settings.DatabaseVersion.ToString()}, {"UpgradeVersion", SqlDatabase.DatabaseVersion.ToString()}});
 
             lock (locker)
             {
@@ -91,16 +92,16 @@ namespace OnTheGo.Database
                         // The rows are read out before the drop so drafts survive recreating
                         // VideoEmail with the current VideoEmailTable schema; reading after
                         // DropTable would lose them.
-                        var savedThumbs = connection.Query<VideoEmailTable>("select * from VideoEmail");
+                        var savedDrafts = connection.Query<VideoEmailTable>("select * from VideoEmail");
                         connection.DropTable<VideoEmailTable>();
 
                         connection.CreateTable<VideoEmailTable>();
 
-                        if (savedThumbs != null && savedThumbs.Count > 0)
+                        if (savedDrafts != null && savedDrafts.Count > 0)
                         {
-                            connection.InsertAll(savedThumbs);
+                            connection.InsertAll(savedDrafts);
                         }
-                        Settings.DatabaseVersion = 2;
+                        Settings.DatabaseVersion = SqlDatabase.DatabaseVersion;
                         AnalyticsHelper.JustLog("DatabaseUpgradeComplete");
                     }
                     catch (Exception e)
@@ -110,7 +111,7 @@ namespace OnTheGo.Database
                         //Something went wrong, drop and recreate
                         connection.DropTable<VideoEmailTable>();
                         connection.CreateTable<VideoEmailTable>();
-                        Settings.DatabaseVersion = 2;
+                        Settings.DatabaseVersion = SqlDatabase.DatabaseVersion;
                     }
                 }
             }
@@ -396,9 +397,9 @@ namespace OnTheGo.Database
                     connection.Execute("DELETE from FusionProVideo where MemberId = ?",
                         Member.AccountNumber);
 
-                    foreach (var userVideo in videos)
+                    foreach (var fusionProVideo in videos)
                     {
-                        userVideo.MemberId = Member.AccountNumber;
+                        fusionProVideo.MemberId = Member.AccountNumber;
                     }
                     connection.InsertAll(videos);
                 }
@@ -785,7 +786,7 @@ namespace OnTheGo.Database
 
         public int RetrieveDefaultVideoEmailDraftId()
         {
-            int videoId = 0;
+            int draftId = 0;
             try
             {
                 AnalyticsHelper.JustLog("RetrieveDefaultVideoEmailDraftIdDb");
@@ -794,7 +795,7 @@ namespace OnTheGo.Database
                 {
                     // Returns 0 when the member has no default draft, because ExecuteScalar of int
                     // yields the default value for no row; callers must treat 0 as "none".
-                    videoId = connection.ExecuteScalar<int>(
+                    draftId = connection.ExecuteScalar<int>(
                         "select _id from VideoEmail where MemberId = ? and DefaultVideoEmailDraft = ?",
                         Member.AccountNumber, true);
                 }
@@ -805,7 +806,7 @@ namespace OnTheGo.Database
                 AnalyticsHelper.Report("RetrieveDefaultVideoEmailDraftIdDbException", e);
             }
 
-            return videoId;
+            return draftId;
         }
 
         public List<VideoEmailTable> RetrieveVideoEmails()

@@ -79,7 +79,7 @@ namespace OnTheGo.Models
         /// </summary>
         public bool IsUserTemplate()
         {
-            return SubCategoryId == -10001;
+            return SubCategoryId == Constants.TemplateId.CustomTemplatesSubCategoryId;
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Com.BribeRa.OnTheGo.Theme;
 using Newtonsoft.Json;
+using OnTheGo.Constants;
 using SQLite;
 using Xamarin.Forms;
 
@@ -80,9 +81,9 @@ namespace OnTheGo.Models
             }
 
             TemplateCategoryJson test = (TemplateCategoryJson)obj;
-            if (test.CategoryId == -10000)
+            if (test.CategoryId == TemplateId.MyTemplatesCategoryId)
                 return 1;
-            if (CategoryId == -10000)
+            if (CategoryId == TemplateId.MyTemplatesCategoryId)
                 return -1;
 
             return Name.CompareTo(test.Name);

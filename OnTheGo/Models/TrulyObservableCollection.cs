@@ -67,9 +67,9 @@ namespace OnTheGo.Models
         /// </summary>
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            NotifyCollectionChangedEventArgs a = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender, sender, IndexOf((T)sender));
+            NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender, sender, IndexOf((T)sender));
 
-            this.OnCollectionChanged(a);
+            this.OnCollectionChanged(args);
         }
     }
 }
