@@ -60,8 +60,7 @@ namespace OnTheGo
 			AppCenter.Start("android=<android-app-secret>;ios=<ios-app-secret>", typeof(Analytics), typeof(Crashes));
 
 			//initialize AppCenter Analytics
-			Action<string> exceptionLogDelegate = null;
-			AnalyticsProvider.InitializeAppCenterAnalytics(exceptionLogDelegate);
+			AnalyticsProvider.InitializeAppCenterAnalytics();
 
 			Database = new OnTheGoDatabase();
 

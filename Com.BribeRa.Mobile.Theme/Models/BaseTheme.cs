@@ -554,7 +554,7 @@ namespace Com.BribeRa.Mobile.Theme.Models
             theme.Add(framedContentStyle);
 
             // Default style for list view separators
-            var serialListViewStyle = new Style(typeof(ListView))
+            var listViewSeparatorStyle = new Style(typeof(ListView))
             {
                 Setters =
                 {
@@ -567,7 +567,7 @@ namespace Com.BribeRa.Mobile.Theme.Models
                     }
                 }
             };
-            theme.Add(serialListViewStyle);
+            theme.Add(listViewSeparatorStyle);
 
             // Style for entry
             var entryStyle = new Style(typeof(Entry))

@@ -31,13 +31,11 @@ namespace BribeRa.Mobile.Analytics.Implementation
 
             if (FirebaseAnalytics != null)
             {
-                // The literal keys match the FirebaseConstants values, so the lookup below reads
-                // the same entry that ContainsKey checked.
-                if (values != null && values.ContainsKey("UserName"))
+                if (values != null && values.ContainsKey(FirebaseConstants.UsernameUserProperty))
                 {
                     FirebaseAnalytics.LogUserEvent(FirebaseConstants.UsernameUserProperty, values[FirebaseConstants.UsernameUserProperty]);
                 }
-                if (values != null && values.ContainsKey("MobileOs"))
+                if (values != null && values.ContainsKey(FirebaseConstants.MobileOsUserProperty))
                 {
                     FirebaseAnalytics.LogUserEvent(FirebaseConstants.MobileOsUserProperty, values[FirebaseConstants.MobileOsUserProperty]);
                 }
