@@ -34,9 +34,9 @@ namespace OnTheGo.Pages {
 			Navigation.PopAsync();
 		}
 
-		void RemoveDraft(VideoEmailDraft video) {
-			AnalyticsHelper.JustLog("RemoveVideoEmailDraft", new Dictionary<string, string>() { { "Id", video.Id + "" } });
-			Model.RemoveDraft(video);
+		void RemoveDraft(VideoEmailDraft draft) {
+			AnalyticsHelper.JustLog("RemoveVideoEmailDraft", new Dictionary<string, string>() { { "Id", draft.Id + "" } });
+			Model.RemoveDraft(draft);
 		}
 	}
 }

@@ -75,12 +75,12 @@ namespace OnTheGo.ViewModels
             // The whole selection goes as one JSON string in the "contacts" field.
             var serialized = JsonConvert.SerializeObject(this.SelectedContacts);
 
-            KeyValuePair<string, string>[] qstring = new KeyValuePair<string, string>[]
+            KeyValuePair<string, string>[] values = new KeyValuePair<string, string>[]
                 {
                     new KeyValuePair<string, string>("contacts", serialized),
                 };
 
-            var result = await PostList<Recipient>(GetContactsImportUrl(), qstring, nameof(SubmitContactsAsync));
+            var result = await PostList<Recipient>(GetContactsImportUrl(), values, nameof(SubmitContactsAsync));
 
             if (!result.Timeout && !result.IsError)
             {

@@ -317,9 +317,9 @@ namespace OnTheGo.ViewModels
             {
                 // Each group is cloned before Filter runs, so MasterList keeps every contact for
                 // later searches.
-                var newContact = item.Clone();
-                newContact.Filter(lowerFilter);
-                newList.Add(newContact);
+                var filteredGroup = item.Clone();
+                filteredGroup.Filter(lowerFilter);
+                newList.Add(filteredGroup);
             }
 
             list.Clear();

@@ -107,7 +107,6 @@ namespace OnTheGo.ViewModels
             {
                 App.Token = response;
                 App.Member = response.User;
-                App.Token = response;
                 Settings.AuthToken = response.Token;
                 // The member's account number identifies the session for analytics; the Id is
                 // appended to an empty string, turning it into text.

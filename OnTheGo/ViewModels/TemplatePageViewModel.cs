@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using OnTheGo.Constants;
 using OnTheGo.Models;
 using BribeRa.Mobile.Analytics.Helper;
 using BribeRa.Mobile.WebServices.Models;
@@ -129,19 +130,19 @@ namespace OnTheGo.ViewModels
             // The pair -10000/-10002 selects saved templates and -10000/-10001 custom ones;
             // categories 1025 and 1009 ignore the sub-id. Every other pair uses the generic list
             // URL.
-            if (categoryId == -10000 && categorySubId == -10002)
+            if (categoryId == TemplateId.MyTemplatesCategoryId && categorySubId == TemplateId.SavedTemplatesSubCategoryId)
             {
                 url = GetSavedTemplateListUrl();
             }
-            else if (categoryId == -10000 && categorySubId == -10001)
+            else if (categoryId == TemplateId.MyTemplatesCategoryId && categorySubId == TemplateId.CustomTemplatesSubCategoryId)
             {
                 url = GetCustomTemplateListUrl();
             }
-            else if (categoryId == 1025)
+            else if (categoryId == TemplateId.OpportunityTemplatesCategoryId)
             {
                 url = GetOpportunityTemplateListUrl();
             }
-            else if (categoryId == 1009)
+            else if (categoryId == TemplateId.ProductTemplatesCategoryId)
             {
                 url = GetProductTemplateListUrl();
             }

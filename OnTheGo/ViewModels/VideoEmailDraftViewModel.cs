@@ -35,12 +35,12 @@ namespace OnTheGo.ViewModels
             Drafts = Database.RetrieveVideoEmailDrafts();
         }
 
-        public void RemoveDraft(VideoEmailDraft video)
+        public void RemoveDraft(VideoEmailDraft draft)
         {
             // The database row goes first, then the list entry; EmptyList has to be raised by hand
             // because a Remove does not fire it.
-            Database.RemoveVideoEmailDraft(video.Id);
-            Drafts.Remove(video);
+            Database.RemoveVideoEmailDraft(draft.Id);
+            Drafts.Remove(draft);
             OnPropertyChanged("EmptyList");
         }
     }

@@ -219,10 +219,10 @@ namespace OnTheGo.ViewModels
         {
             // Copies field by field into the current email rather than swapping it, so
             // VideoEmail's setter never resets GroupFilter and AdhocEmails here.
-            VideoEmail draftVideo = Database.RetrieveVideoEmail(id);
+            VideoEmail draft = Database.RetrieveVideoEmail(id);
             // A blank saved sender name means the draft is taken as having no sender details, so
             // all of them come from the member.
-            if (string.IsNullOrWhiteSpace(draftVideo.SenderName))
+            if (string.IsNullOrWhiteSpace(draft.SenderName))
             {
                 SenderName = Member.Name;
                 SenderBusiness = Member.Account.Name;
@@ -232,17 +232,17 @@ namespace OnTheGo.ViewModels
             }
             else
             {
-                SenderName = draftVideo.SenderName;
-                SenderBusiness = draftVideo.SenderBusiness;
-                SenderPhone = draftVideo.SenderPhone;
-                SenderEmail = draftVideo.SenderEmail;
-                SenderWebsite = draftVideo.SenderWebsite;
+                SenderName = draft.SenderName;
+                SenderBusiness = draft.SenderBusiness;
+                SenderPhone = draft.SenderPhone;
+                SenderEmail = draft.SenderEmail;
+                SenderWebsite = draft.SenderWebsite;
             }
-            Name = draftVideo.Name;
-            Subject = draftVideo.Subject;
-            Message = draftVideo.Message;
-            DefaultDraft = draftVideo.DefaultDraft;
-            SelectedTemplate = draftVideo.Template;
+            Name = draft.Name;
+            Subject = draft.Subject;
+            Message = draft.Message;
+            DefaultDraft = draft.DefaultDraft;
+            SelectedTemplate = draft.Template;
             // Groups and contacts are cleared, not restored from the draft; only the videos are
             // copied back.
             SelectedGroups.Clear();
@@ -250,9 +250,9 @@ namespace OnTheGo.ViewModels
             GroupFilter.Clear();
             AdhocEmails.Clear();
             SelectedVideos.Clear();
-            RemoveFreeTrialBanner = draftVideo.RemoveFreeTrialBanner;
+            RemoveFreeTrialBanner = draft.RemoveFreeTrialBanner;
 
-            foreach (var video in draftVideo.Videos)
+            foreach (var video in draft.Videos)
             {
                 SelectedVideos.Add(video);
             }
@@ -462,7 +462,7 @@ namespace OnTheGo.ViewModels
                 string contentType = getFileContentType(video.Path);
                 using var fileInputStream = File.OpenRead(video.Path);
                 // Files over 519045120 bytes are marked too large and never posted.
-                bool videoLengthValid = ((new System.IO.FileInfo(video.Path)).Length <= 519045120L);
+                bool videoLengthValid = ((new System.IO.FileInfo(video.Path)).Length <= Constants.Video.MaxVideoSize);
                 AnalyticsHelper.Track("VideoUploadSize", new Dictionary<string, string>(){
                     { "Length", fileInputStream.Length.ToString() },
                     { "Valid", videoLengthValid.ToString() }
