@@ -236,8 +236,8 @@ namespace OnTheGo.Pages
 		/// <summary>
 		/// Tell the view model to select all groups.
 		/// </summary>
-		/// <param name="args">Args associated with the event from the check box.</param>
-		private void SelectAllChanged(BribeRa.Mobile.Views.CheckBox args)
+		/// <param name="sender">The check box whose state changed.</param>
+		private void SelectAllChanged(BribeRa.Mobile.Views.CheckBox sender)
 		{
 			this._ViewModel.SelectAllGroups(this.CheckboxSelectAll.IsSelected);
 		}

@@ -23,7 +23,7 @@ namespace OnTheGo.Pages
             MenuListView.ItemTapped += MenuListView_ItemTapped;
 
 			//Subscribe to Messages
-			MessagingCenter.Subscribe<Object, String>(this, "MemberInfoUpdated", (sender, url) =>
+			MessagingCenter.Subscribe<Object, String>(this, "MemberInfoUpdated", (sender, args) =>
 			{
 				// Only the e-mail label is refreshed on this message; the name and photo keep
 				// their constructor values.

@@ -48,14 +48,14 @@ namespace OnTheGo.Pages
         {
             // The negative ids do not come from the category list; -10001 and -10002 tell custom
             // and saved templates apart under the shared -10000 category.
-            var item = new TemplateSubCategory {CategoryId = -10000, CategoryName = AppResources.MyCustomTemplates, SubCategoryId = -10001};
+            var item = new TemplateSubCategory {CategoryId = Constants.TemplateId.MyTemplatesCategoryId, CategoryName = AppResources.MyCustomTemplates, SubCategoryId = Constants.TemplateId.CustomTemplatesSubCategoryId};
             TemplatePage t = new TemplatePage(item, TemplateSelectedFunc);
             Navigation.PushAsync(t);
         }
         
         void MySavedTemplatesSelected(Object sender, EventArgs args)
         {
-            var item = new TemplateSubCategory {CategoryId = -10000, CategoryName = AppResources.MySavedTemplates, SubCategoryId = -10002};
+            var item = new TemplateSubCategory {CategoryId = Constants.TemplateId.MyTemplatesCategoryId, CategoryName = AppResources.MySavedTemplates, SubCategoryId = Constants.TemplateId.SavedTemplatesSubCategoryId};
             TemplatePage t = new TemplatePage(item, TemplateSelectedFunc);
             Navigation.PushAsync(t);
         }
@@ -63,21 +63,21 @@ namespace OnTheGo.Pages
         void OpportunityTemplatesSelected(Object sender, EventArgs args)
         {
             // SubCategoryId is left at its default here, so only CategoryId picks the templates.
-            var item = new TemplateSubCategory {CategoryId = 1025, CategoryName = AppResources.OpportunityTemplates};
+            var item = new TemplateSubCategory {CategoryId = Constants.TemplateId.OpportunityTemplatesCategoryId, CategoryName = AppResources.OpportunityTemplates};
             TemplatePage t = new TemplatePage(item, TemplateSelectedFunc);
             Navigation.PushAsync(t);
         }
 
         void ProductTemplatesSelected(Object sender, EventArgs args)
         {
-            var item = new TemplateSubCategory { CategoryId = 1009, CategoryName = AppResources.ProductTemplates };
+            var item = new TemplateSubCategory { CategoryId = Constants.TemplateId.ProductTemplatesCategoryId, CategoryName = AppResources.ProductTemplates };
             TemplatePage t = new TemplatePage(item, TemplateSelectedFunc);
             Navigation.PushAsync(t);
         }
 
         void MlmTemplatesSelected(Object sender, EventArgs args)
         {
-            var item = new TemplateSubCategory { CategoryId = 1082, CategoryName = AppResources.MlmTemplates };
+            var item = new TemplateSubCategory { CategoryId = Constants.TemplateId.MlmTemplateCategoryId, CategoryName = AppResources.MlmTemplates };
             TemplatePage t = new TemplatePage(item, TemplateSelectedFunc);
             Navigation.PushAsync(t);
         }

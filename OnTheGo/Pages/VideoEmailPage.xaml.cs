@@ -37,13 +37,13 @@ namespace OnTheGo.Pages
             SetupSendButton();
             loadDefaults();
 
-            // A non-empty response holds the addresses that were rejected; the summary is rebuilt
+            // A non-empty invalidEmails holds the addresses that were rejected; the summary is rebuilt
             // either way, and the dialog is cleared so the next open starts from the model's
             // stored list.
             AdhocEmailDialog.PositiveClick += (sender, e) => {
-                string response = Model.SetAdhocEmails(AdhocEmailDialog.CurrentText);
-                if (response.Length > 0)
-                    App.Error(string.Format(AppResources.AdhocEmailInvalid, response));
+                string invalidEmails = Model.SetAdhocEmails(AdhocEmailDialog.CurrentText);
+                if (invalidEmails.Length > 0)
+                    App.Error(string.Format(AppResources.AdhocEmailInvalid, invalidEmails));
                 AddRecipiants();
                 AdhocEmailDialog.CurrentText = "";
             };
@@ -116,7 +116,7 @@ namespace OnTheGo.Pages
                     imgSource.Uri = new Uri(template.GetThumbnailUrl());
                     imgSource.CachingEnabled = true;
                     // Thumbnails are cached for 30 days.
-                    imgSource.CacheValidity = new TimeSpan(30, 0, 0, 0);
+                    imgSource.CacheValidity = new TimeSpan(Constants.Video.ThumbnailCacheDays, 0, 0, 0);
                     ImageSelectedTemplate.Source = imgSource;
                 }
                 catch (Exception) { }
@@ -306,14 +306,14 @@ namespace OnTheGo.Pages
         void HandleCollectionChange() {
             bool showUploadIndicator = false;
             bool showErrorIndicator = false;
-            int needsUpload = 0;
+            int needsUploadCount = 0;
             int pendingCount = 0;
             foreach (SelectedVideo video in Model.SelectedVideos)
             {
                 if (video.NeedsUpload())
                 {
                     showUploadIndicator = true;
-                    needsUpload++;
+                    needsUploadCount++;
                 }
                 if (video.IsPendingUpload())
                 {
@@ -331,9 +331,9 @@ namespace OnTheGo.Pages
             Device.BeginInvokeOnMainThread(() => {
                 // A draft can be saved only when every video has finished uploading and none
                 // failed.
-                SaveButton.IsEnabled = (needsUpload == 0 && pendingCount == 0 && !showErrorIndicator);
+                SaveButton.IsEnabled = (needsUploadCount == 0 && pendingCount == 0 && !showErrorIndicator);
                 Model.ValidateForSend();
-                if (needsUpload == 0 && pendingCount == 0)
+                if (needsUploadCount == 0 && pendingCount == 0)
                 {
                     SelectedVideoCount.Text = string.Format(AppResources.VideoCount,
                         Model.SelectedVideos.Count);
@@ -342,14 +342,14 @@ namespace OnTheGo.Pages
                     // The in-progress figure counts the video that is uploading plus the ones
                     // still waiting; with 5 videos, 1 pending and 2 waiting, it reports 3 of 5.
                     SelectedVideoCount.Text = string.Format(AppResources.VideoCountUploading, 
-                        Model.SelectedVideos.Count, (pendingCount + needsUpload));
+                        Model.SelectedVideos.Count, (pendingCount + needsUploadCount));
                 }
                 UploadErrorIndicator.IsVisible = showErrorIndicator;
                 UploadIndicator.IsVisible = showUploadIndicator;
             });
             // The upload starts after the screen update is queued: a video refused before its first
             // await runs this handler again, and that newer update must land last.
-            if (needsUpload > 0 && pendingCount == 0)
+            if (needsUploadCount > 0 && pendingCount == 0)
             {
                 foreach (SelectedVideo video in Model.SelectedVideos)
                 {

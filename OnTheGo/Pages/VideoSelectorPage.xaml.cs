@@ -281,7 +281,7 @@ namespace OnTheGo.Pages
 
             // The limit check uses equality with 25, so the three add buttons are disabled only
             // while the count is exactly 25.
-            var limitReached = ViewModel.Videos.Count == 25;
+            var limitReached = ViewModel.Videos.Count == Constants.Video.MaxVideoCount;
 
             ButtonMyVideos.IsEnabled = !limitReached;
             ButtonFusionProVideos.IsEnabled = !limitReached;
