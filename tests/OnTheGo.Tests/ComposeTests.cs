@@ -37,7 +37,7 @@ namespace OnTheGo.Tests
             phone.Shown<VideoEmailPage>();
         }
 
-        /// <summary>Member 1001's video 5001, as My Videos hands it on (issue 7 does the choosing).</summary>
+        /// <summary>Member 1001's video 5001, as My Videos hands it on.</summary>
         static void AddVideo(TestPhone phone)
         {
             var video = new UserVideo { VideoId = 5001, Title = "Hello from Alice", FileName = "5001-hello.mp4" };
